@@ -118,10 +118,9 @@ namespace Keyence.LJNavigator.Model
         public EquipmentEnviromentEditable(DeviceInfoEx info)
             : base(info)
         {
-            // The snapshot wraps the same info object passed in, so later edits through this.Info
-            // are also seen through Original until AcceptChanges or RejectChanges replaces one
-            // side.
-            this.Original = new EquipmentEnviromentImmutable(this.Info);
+            // The snapshot wraps a deep copy of the info, so later edits through this.Info are
+            // compared against the values as they were.
+            this.Original = new EquipmentEnviromentImmutable(this.Info.GetDeepCopy());
         }
         #endregion
 
@@ -142,7 +141,7 @@ namespace Keyence.LJNavigator.Model
         {
             // A new snapshot is taken of the current info, so the Reset and ShouldSerialize
             // methods compare against the values just accepted.
-            this.Original = new EquipmentEnviromentImmutable(this.Info);
+            this.Original = new EquipmentEnviromentImmutable(this.Info.GetDeepCopy());
             base.AcceptChanges();
         }
         #endregion

@@ -974,10 +974,10 @@ namespace Keyence.LJNavigator.View
 					{
 						WaitUntilRebooted();
 
-						if (TargetEnviroment.BOOTP == BootModeType.Manual
+						if (TargetEnviroment.BOOTP == BootModeType.Static
 							&& TargetEnviroment.Info.DeviceType == DeviceType.Ether)
 						{
-							// After a manual-address reboot, reconnecting is offered only if the
+							// After a static-address reboot, reconnecting is offered only if the
 							// new IP or command port differs from the current connection.
 							if ((TargetEnviroment.Info.IP.ToString() != TargetEnviroment.Info.Enviroment.IP)
 								|| (TargetEnviroment.Info.Enviroment.CommandTCPPortNo != ControllerInfoManager.Instance.TCPCommandPort))
@@ -1621,7 +1621,7 @@ namespace Keyence.LJNavigator.View
 			_deviceInfo.Name = "_deviceInfo";
 			_deviceInfo.TabStop = false;
 			_deviceInfo.UseCompatibleStateImageBehavior = false;
-			_deviceInfo.View = View.Details;
+			_deviceInfo.View = System.Windows.Forms.View.Details;
 			// 
 			// _columnHeader1
 			// 
