@@ -27,7 +27,7 @@ namespace Keyence.LJNavigator.Tests
 
                 Assert.Equal(1, completed);
                 Assert.True(manager.Initialized);
-                Assert.Equal(6, manager.DeviceList.Count);
+                Assert.Equal(7, manager.DeviceList.Count);
                 Assert.Equal(new[] { IPAddress.Parse("192.0.2.20") }, manager.DuplicatedIPList);
                 var faulty = manager.DeviceList.Single(item => item.IsSystemError);
                 Assert.Null(faulty.System);
@@ -137,20 +137,20 @@ namespace Keyence.LJNavigator.Tests
             var path = Path.GetTempFileName();
             Ui.Run(() =>
             {
-                Ui.Activate("192.0.2.20");
-                var cellOne = EquipmentManager.GetSystemConfig().Item2;
+                Ui.Activate("192.0.2.50");
+                var press = EquipmentManager.GetSystemConfig().Item2;
                 Ui.Activate("192.0.2.10");
                 var dump = EquipmentManager.GetControllerDump();
 
-                var missing = BackupFileManager.LoadFile(path + ".none", cellOne);
+                var missing = BackupFileManager.LoadFile(path + ".none", press);
                 Assert.Null(missing.Item1);
                 Assert.NotEmpty(missing.Item3);
 
                 File.WriteAllText(path, "not a backup");
-                Assert.Equal(LocalizeResource.ErrorMsgInvalidFile, BackupFileManager.LoadFile(path, cellOne).Item3);
+                Assert.Equal(LocalizeResource.ErrorMsgInvalidFile, BackupFileManager.LoadFile(path, press).Item3);
 
                 BackupFileManager.SaveFile(path, 1, dump.Item3, dump.Item4);
-                var otherUnits = BackupFileManager.LoadFile(path, cellOne);
+                var otherUnits = BackupFileManager.LoadFile(path, press);
                 Assert.Null(otherUnits.Item1);
                 Assert.Equal(LocalizeResource.ErrorMsgUnitMismatch, otherUnits.Item3);
             });

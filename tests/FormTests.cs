@@ -53,7 +53,7 @@ namespace Keyence.LJNavigator.Tests
         {
             WithShownForm((form, tree) =>
             {
-                Assert.Equal(new[] { "192.0.2.10(LineA)", "192.0.2.11(LineB)", "192.0.2.20", "192.0.2.20", "192.0.2.30(Faulty)", "192.0.2.40(Stopped)" },
+                Assert.Equal(new[] { "192.0.2.10(LineA)", "192.0.2.11(LineB)", "192.0.2.20", "192.0.2.20", "192.0.2.30(Faulty)", "192.0.2.40(Stopped)", "192.0.2.50(Press)" },
                     tree.Nodes[0].Nodes.Cast<TreeNode>().Select(node => node.Text.StartsWith("192.0.2.20") ? "192.0.2.20" : node.Text));
 
                 tree.SelectedNode = Node(tree, "192.0.2.10");
@@ -115,7 +115,7 @@ namespace Keyence.LJNavigator.Tests
                     Ui.Find<Button>(form, "_btnSendSetting").PerformClick();
                     Assert.Contains("refused the command", answerer.Texts.Single());
                 }
-                Assert.Equal("Stopped", ControllerStandIn.Search().Last().Enviroment.Name);
+                Assert.Equal("Stopped", ControllerStandIn.Search()[5].Enviroment.Name);
             });
         }
 

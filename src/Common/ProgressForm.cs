@@ -83,7 +83,7 @@ namespace Keyence.LJNavigator.Common
             return _owners.Contains(owner);
         }
 
-        /// <summary>Starts the work once the window is shown and closes the window when it ends.</summary>
+        /// <summary>Starts the work once the window is shown and ends the window when the work ends.</summary>
         /// <param name="e">The event data.</param>
         protected override void OnShown(EventArgs e)
         {
@@ -98,7 +98,9 @@ namespace Keyence.LJNavigator.Common
                 {
                     _exception = exception;
                 }
-                this.BeginInvoke((Action)this.Close);
+                // Setting the result ends the modal loop; under Mono a Close that comes right
+                // after the window was shown can be lost.
+                this.BeginInvoke((Action)(() => this.DialogResult = DialogResult.OK));
             });
         }
     }
