@@ -120,6 +120,22 @@ namespace Keyence.LJNavigator.Tests
         }
 
         [Fact]
+        public void SendingANewAddressRebootsAndReconnectsToIt()
+        {
+            WithShownForm((form, tree) =>
+            {
+                MakeActive(form, tree, "192.0.2.11").IP = "192.0.2.12";
+                using (var answerer = new MessageBoxAnswerer("Yes", "OK", "Yes", "OK"))
+                {
+                    Ui.Find<Button>(form, "_btnSendSetting").PerformClick();
+                    Assert.Equal(4, answerer.Texts.Count);
+                }
+                Assert.Equal("192.0.2.12", ControllerInfoManager.Instance.GetActiveDeviceParameter().IPAddress.ToString());
+                Assert.Equal(ReturnCode.Success, EquipmentManager.GetSystemConfig().Item1);
+            });
+        }
+
+        [Fact]
         public void InitializeAsksTwiceAndClearsTheProgramSettings()
         {
             WithShownForm((form, tree) =>

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing.Design;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -52,6 +53,16 @@ namespace Keyence.LJNavigator.Tests
             Assert.False(info.IsEmptyIP);
         }
 
+        [Fact]
+        public void LocalNetworkSettingsLeaveOutLoopbackAndAddressesWithoutMask()
+        {
+            Assert.All(LocalNetworkSearcher.GetAllLocalNetworkSettings(), settings =>
+            {
+                Assert.NotEqual(IPAddress.Loopback, settings.Address);
+                Assert.NotEqual(IPAddress.Any, settings.SubnetMask);
+            });
+        }
+
         private sealed class EditorService : IWindowsFormsEditorService, IServiceProvider, ITypeDescriptorContext
         {
             private readonly Action<IPAddressControl> _edit;
@@ -101,7 +112,8 @@ namespace Keyence.LJNavigator.Tests
                 var service = new EditorService(property, control => control.Text = typed);
                 using (var answerer = new MessageBoxAnswerer())
                 {
-                    Assert.Equal(expected, new IPAddressEditor().EditValue(service, service, old));
+                    var editor = (UITypeEditor)service.PropertyDescriptor.GetEditor(typeof(UITypeEditor));
+                    Assert.Equal(expected, editor.EditValue(service, service, old));
                     Assert.Equal(warns, answerer.Texts.Count == 1);
                 }
             });

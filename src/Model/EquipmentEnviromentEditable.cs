@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
+using System.Drawing.Design;
 using System.Globalization;
 using System.Net;
 using System.Windows.Forms;
@@ -233,6 +234,7 @@ namespace Keyence.LJNavigator.Model
         [LocalizedCategory("DefineCategoryEthernet")]
         [LocalizedDisplayName("DefineDisplayNameIP")]
         [LocalizedDescription("DefineDescriptionIP")]
+        [Editor(typeof(IPAddressEditor), typeof(UITypeEditor))]
         public String IP
         {
             get
@@ -308,6 +310,7 @@ namespace Keyence.LJNavigator.Model
         [LocalizedCategory("DefineCategoryEthernet")]
         [LocalizedDisplayName("DefineDisplayNameSubnet")]
         [LocalizedDescription("DefineDescriptionSubnet")]
+        [Editor(typeof(IPAddressEditor), typeof(UITypeEditor))]
         public String SubnetMask
         {
             get { return this.Info.Enviroment.SubnetMask; }
@@ -377,6 +380,7 @@ namespace Keyence.LJNavigator.Model
         [LocalizedCategory("DefineCategoryEthernet")]
         [LocalizedDisplayName("DefineDisplayNameGateway")]
         [LocalizedDescription("DefineDescriptionGateway")]
+        [Editor(typeof(IPAddressEditor), typeof(UITypeEditor))]
         public String Gateway
         {
             get { return this.Info.Enviroment.Gateway; }
