@@ -120,6 +120,37 @@ namespace Keyence.LJNavigator.Tests
         }
 
         [Fact]
+        public void DotTypedAfterAThirdDigitSeparatesTheOctetOnce()
+        {
+            Ui.Run(() =>
+            {
+                using (var form = new Form())
+                {
+                    var control = new IPAddressControl();
+                    form.Controls.Add(control);
+                    form.Show();
+                    Func<string, string> type = typed =>
+                    {
+                        control.Text = "192.0.2.10";
+                        var first = control.Controls.OfType<TextBox>().OrderBy(field => field.Left).First();
+                        first.Focus();
+                        first.SelectAll();
+                        foreach (var character in typed)
+                        {
+                            var focused = control.Controls.OfType<TextBox>().Single(field => field.Focused);
+                            var message = Message.Create(focused.Handle, 0x0102, (IntPtr)character, IntPtr.Zero);
+                            typeof(TextBox).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(focused, new object[] { message });
+                        }
+                        return control.Text;
+                    };
+
+                    Assert.Equal("192.0.2.12", type("192.0.2.12"));
+                    Assert.Equal("10.1.1.1", type("10.1.1.1"));
+                }
+            });
+        }
+
+        [Fact]
         public void EditorRefusesAFirstOctetAboveTheIPRange()
         {
             Ui.Run(() =>

@@ -44,6 +44,7 @@ namespace Keyence.LJNavigator.Common
         private readonly TextBox[] _fields = new TextBox[FieldCount];
         private readonly int[] _low = new int[FieldCount];
         private readonly int[] _high = { 255, 255, 255, 255 };
+        private int _movedOnByDigit = -1;
         #endregion
 
         #region Constructors
@@ -195,11 +196,17 @@ namespace Keyence.LJNavigator.Common
         {
             var field = (TextBox)sender;
             var index = Array.IndexOf(_fields, field);
+            var movedOnByDigit = _movedOnByDigit == index;
+            _movedOnByDigit = -1;
 
+            // A "." right after a third digit moved the focus here separates that octet.
             if (e.KeyChar == '.')
             {
                 e.Handled = true;
-                FocusNext(index);
+                if (!movedOnByDigit)
+                {
+                    FocusNext(index);
+                }
                 return;
             }
 
@@ -232,6 +239,7 @@ namespace Keyence.LJNavigator.Common
                 field.Text = newText;
                 field.SelectionStart = newText.Length;
                 FocusNext(index);
+                _movedOnByDigit = index + 1;
             }
         }
 
