@@ -420,8 +420,7 @@ namespace Keyence.LJNavigator.Model
                 }
 
                 this.Info.Enviroment.Gateway = gateway;
-                // The change notice is raised under "Name", not "Gateway".
-                this.OnPropertyChanged("Name");
+                this.OnPropertyChanged("Gateway");
             }
         }
         private Boolean ShouldSerializeGateway() { return this.Gateway != this.Original.Gateway; }
@@ -444,9 +443,7 @@ namespace Keyence.LJNavigator.Model
                     this.ShowPortErrorMessage(value);
                     return;
                 }
-                // The duplicate check compares strings, so "08000" does not match a stored "8000"
-                // even though both parse to the same port.
-                if (this.TCPFastPort == value)
+                if (this.Info.Enviroment.FastTCPPortNo == port)
                 {
                     MessageForm.Show(LocalizeResource.WarningMsgDuplicatePort, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
@@ -484,7 +481,7 @@ namespace Keyence.LJNavigator.Model
                     this.ShowPortErrorMessage(value);
                     return;
                 }
-                if (this.TCPCommandPort == value)
+                if (this.Info.Enviroment.CommandTCPPortNo == port)
                 {
                     MessageForm.Show(LocalizeResource.WarningMsgDuplicatePort, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
