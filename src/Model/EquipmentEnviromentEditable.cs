@@ -218,7 +218,7 @@ namespace Keyence.LJNavigator.Model
             set
             {
                 this.Info.Enviroment.BootMode = value;
-                this.OnPropertyChanged("BOOTP");
+                this.OnPropertyChanged(Property_BOOTP);
             }
         }
         private Boolean ShouldSerializeBOOTP() { return this.BOOTP != this.Original.BOOTP; }
@@ -280,7 +280,7 @@ namespace Keyence.LJNavigator.Model
                 // The cleaned text is stored rather than the raw input, so the stored value always
                 // has four numeric parts.
                 this.Info.Enviroment.IP = ipAddress;
-                this.OnPropertyChanged("IP");
+                this.OnPropertyChanged(Property_IP);
             }
         }
         private String CleansingIPAddressText(String ipAddress)
@@ -366,7 +366,7 @@ namespace Keyence.LJNavigator.Model
                 }
 
                 this.Info.Enviroment.SubnetMask = subnetMask;
-                this.OnPropertyChanged("SubnetMask");
+                this.OnPropertyChanged(Property_SubnetMask);
             }
         }
 
@@ -400,9 +400,7 @@ namespace Keyence.LJNavigator.Model
                     !IPAddress.TryParse(gateway, out tmpIP) || // Format check.
                     !tmpIP.IsInRange(ranges)) // Range check.
                 {
-                    // The upper limit shown comes from IPLimitHigher, which currently has the same
-                    // text as GatewayLimitHigher.
-                    MessageForm.Show(String.Format(CultureInfo.CurrentCulture, LocalizeResource.WarningMsgRangeError, value, EquipmentEnviromentEditable.GatewayLimitLower, EquipmentEnviromentEditable.IPLimitHigher), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageForm.Show(String.Format(CultureInfo.CurrentCulture, LocalizeResource.WarningMsgRangeError, value, EquipmentEnviromentEditable.GatewayLimitLower, EquipmentEnviromentEditable.GatewayLimitHigher), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
 
@@ -420,7 +418,7 @@ namespace Keyence.LJNavigator.Model
                 }
 
                 this.Info.Enviroment.Gateway = gateway;
-                this.OnPropertyChanged("Gateway");
+                this.OnPropertyChanged(Property_Gateway);
             }
         }
         private Boolean ShouldSerializeGateway() { return this.Gateway != this.Original.Gateway; }
@@ -449,7 +447,7 @@ namespace Keyence.LJNavigator.Model
                     return;
                 }
                 this.Info.Enviroment.CommandTCPPortNo = port;
-                this.OnPropertyChanged("TCPCommandPort");
+                this.OnPropertyChanged(Property_TCPCommandPort);
             }
         }
 
@@ -487,7 +485,7 @@ namespace Keyence.LJNavigator.Model
                     return;
                 }
                 this.Info.Enviroment.FastTCPPortNo = port;
-                this.OnPropertyChanged("TCPFastPort");
+                this.OnPropertyChanged(Property_TCPFastPort);
             }
         }
         private Boolean ShouldSerializeTCPFastPort() { return this.TCPFastPort != this.Original.TCPFastPort; }
@@ -517,7 +515,7 @@ namespace Keyence.LJNavigator.Model
             set
             {
                 this.Info.Enviroment.FastCommunicationRateLimiting = value;
-                this.OnPropertyChanged("RateLimiting");
+                this.OnPropertyChanged(Property_RateLimiting);
             }
         }
 
@@ -549,7 +547,7 @@ namespace Keyence.LJNavigator.Model
                     return;
                 }
                 this.Info.Enviroment.MTU = mtu;
-                this.OnPropertyChanged("MTU");
+                this.OnPropertyChanged(Property_MTU);
 
             }
         }

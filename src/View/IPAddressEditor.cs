@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Keyence.LJNavigator.Equipments.Properties;
 using Keyence.LJNavigator.Common;
+using Keyence.LJNavigator.Model;
 
 namespace Keyence.LJNavigator.View 
 {
@@ -47,14 +48,15 @@ namespace Keyence.LJNavigator.View
 
             using (var ipAddressControl = new IPAddressControl())
             {
-                // The branches depend on the exact property names "SubnetMask", "IP" and
-                // "Gateway"; renaming those properties silently changes the ranges and the checks.
-                if (context.PropertyDescriptor.Name == "SubnetMask")
+                // The branches depend on the property names "SubnetMask", "IP" and "Gateway" that
+                // EquipmentEnviromentEditable defines; renaming those properties silently changes
+                // the ranges and the checks.
+                if (context.PropertyDescriptor.Name == EquipmentEnviromentEditable.Property_SubnetMask)
                 {
                     // A mask's first octet must be at least 128, so the top bit is set.
                     ipAddressControl.SetIPRange(IPFieldType.First, 128, 255);
                 }
-                else if (context.PropertyDescriptor.Name == "IP")
+                else if (context.PropertyDescriptor.Name == EquipmentEnviromentEditable.Property_IP)
                 {
                     // The first octet is limited to 0–223, and the last octet of a host address is
                     // limited to 0–254.
@@ -78,11 +80,11 @@ namespace Keyence.LJNavigator.View
 
 
                 //IPアドレスならAny（0.0.0.0）は入力できなく
-                if (context.PropertyDescriptor.Name == "IP")
+                if (context.PropertyDescriptor.Name == EquipmentEnviromentEditable.Property_IP)
                 {
                     if (IPAddress.Any.Equals(ipAddressControl.IPAddress))
                     {
-                        var message = string.Format(CultureInfo.CurrentCulture, LocalizeResource.WarningMsgRangeError, ipAddressControl.IPAddress.ToString(), "0.0.0.1", "223.255.255.255");
+                        var message = string.Format(CultureInfo.CurrentCulture, LocalizeResource.WarningMsgRangeError, ipAddressControl.IPAddress.ToString(), EquipmentEnviromentEditable.IPLimitLower, EquipmentEnviromentEditable.IPLimitHigher);
                         MessageForm.Show(message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
                     else
@@ -91,7 +93,7 @@ namespace Keyence.LJNavigator.View
                     }
                 }
                 //Gatewayなら
-                else if (context.PropertyDescriptor.Name == "Gateway")
+                else if (context.PropertyDescriptor.Name == EquipmentEnviromentEditable.Property_Gateway)
                 {
                     // Gateway is returned without any further validation.
                     return ipAddressControl.Text;
@@ -99,7 +101,7 @@ namespace Keyence.LJNavigator.View
 
 
                 //サブネットマスクのチェック
-                if (context.PropertyDescriptor.Name == "SubnetMask")
+                if (context.PropertyDescriptor.Name == EquipmentEnviromentEditable.Property_SubnetMask)
                 {
                     if (ipAddressControl.IPAddress.IsValidSubnet())
                     {
