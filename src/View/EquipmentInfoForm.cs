@@ -193,7 +193,7 @@ namespace Keyence.LJNavigator.View
 			_saveFileDialog.AddExtension = false;
 			_saveFileDialog.OverwritePrompt = false;
 			_saveFileDialog.SupportMultiDottedExtensions = false;
-			_saveFileDialog.FileOk += new CancelEventHandler(
+			_saveFileDialog.FileOk +=
 				(s, ea) =>
 					{
 						try
@@ -237,7 +237,7 @@ namespace Keyence.LJNavigator.View
 							// returning OK.
 							ea.Cancel = true;
 						}
-					});
+					};
 
 			_saveFileDialog.DefaultExt = Literals.PrivateDefineBatckupFileExtention;
 			_saveFileDialog.Filter = Resources.ControllerBackupFileFilterString;
@@ -1169,7 +1169,7 @@ namespace Keyence.LJNavigator.View
 					{
 						// Reboot is retried every 100 ms for as long as the controller answers
 						// busy. Any other code, success or failure, ends the loop and is returned.
-						var code = ReturnCode.UpdateMessage_Host_Command_Busy;
+						ReturnCode code;
 						while ((code = EquipmentManager.Reboot()) == ReturnCode.UpdateMessage_Host_Command_Busy)
 						{
 							Thread.Sleep(100);
@@ -1204,11 +1204,7 @@ namespace Keyence.LJNavigator.View
 
 			var envResult = ProgressForm.ShowProgress(
 				this,
-				() =>
-				{
-					var result = EquipmentManager.GetEnvironmentSettingDirect();
-					return result;
-				});
+				() => EquipmentManager.GetEnvironmentSettingDirect());
 
 			// Confirm results.
 			if (envResult.Item1 != ReturnCode.Success)
@@ -1240,11 +1236,7 @@ namespace Keyence.LJNavigator.View
 
 			var ctlResult = ProgressForm.ShowProgress(
 				this,
-				() =>
-				{
-					var result = EquipmentManager.GetControllerDump();
-					return result;
-				});
+				() => EquipmentManager.GetControllerDump());
 
 			// Confirm results.
 			if (ctlResult.Item1 != ReturnCode.Success)
@@ -1332,11 +1324,7 @@ namespace Keyence.LJNavigator.View
 
 			var envResult = ProgressForm.ShowProgress(
 				this,
-				() =>
-				{
-					var result = EquipmentManager.GetEnvironmentSettingDirect();
-					return result;
-				});
+				() => EquipmentManager.GetEnvironmentSettingDirect());
 
 			// Confirm results.
 			if (envResult.Item1 != ReturnCode.Success)

@@ -116,7 +116,7 @@ namespace Keyence.LJNavigator.View
 
             // Reached when the value is rejected, and for any other property name, so the edit is
             // discarded.
-            return (string)value;
+            return value;
         }
     }
 

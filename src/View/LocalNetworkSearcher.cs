@@ -27,8 +27,7 @@ namespace Keyence.LJNavigator.View
                 var name = adapter.Description;
                 var ipproperty = adapter.GetIPProperties();
 
-                // The address collection is copied into a list before it is iterated.
-                foreach (var ipaddressinfo in new List<UnicastIPAddressInformation>(ipproperty.UnicastAddresses))
+                foreach (var ipaddressinfo in ipproperty.UnicastAddresses)
                 {
                     var ipaddress = ipaddressinfo.Address;
                     var subnetmask = ipaddressinfo.IPv4Mask;
