@@ -138,7 +138,7 @@ namespace Keyence.LJNavigator.Model
         }
 
         /// <summary>Accepts all environment settings(MAC address, IP address, property name).</summary>
-        public void AcceptChanges()
+        public new void AcceptChanges()
         {
             // A new snapshot is taken of the current info, so the Reset and ShouldSerialize
             // methods compare against the values just accepted.
