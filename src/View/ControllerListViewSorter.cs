@@ -40,29 +40,29 @@ namespace Keyence.LJNavigator.View
 			else
 			{
 				//(ipv6対応のため拡張 2020/04/21 TFS6258)
-				IPAddress ipO1;
-				var addrp1 = IPAddress.TryParse(lv1.SubItems[_column].Text, out ipO1);
-				IPAddress ipO2;
-				var addrp2 = IPAddress.TryParse(lv2.SubItems[_column].Text, out ipO2);
+				IPAddress address1;
+				var parsed1 = IPAddress.TryParse(lv1.SubItems[_column].Text, out address1);
+				IPAddress address2;
+				var parsed2 = IPAddress.TryParse(lv2.SubItems[_column].Text, out address2);
 				// Rows whose text does not parse as an address sort after every parsed address in
 				// ascending order and compare equal to each other.
-				if (!addrp1 && !addrp2)
+				if (!parsed1 && !parsed2)
 					itemComp = 0;
-				else if (addrp1 && !addrp2)
+				else if (parsed1 && !parsed2)
 					itemComp = -1;
-				else if (!addrp1)
+				else if (!parsed1)
 					itemComp = 1;
 				else
 				{
-					var hex1 = ipO1.GetAddressBytes();
-					var hex2 = ipO2.GetAddressBytes();
+					var bytes1 = address1.GetAddressBytes();
+					var bytes2 = address2.GetAddressBytes();
 					// IPv4 yields 4 bytes and IPv6 yields 16, so every IPv4 address sorts before
 					// every IPv6 address in ascending order.
-					itemComp = hex1.Length - hex2.Length;
+					itemComp = bytes1.Length - bytes2.Length;
 					if (itemComp == 0)
-						for (var i = 0; i < hex1.Length; ++i)
+						for (var i = 0; i < bytes1.Length; ++i)
 						{
-							itemComp = hex1[i] - hex2[i];
+							itemComp = bytes1[i] - bytes2[i];
 							if (itemComp != 0)
 								break;
 						}

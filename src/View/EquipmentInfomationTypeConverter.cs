@@ -36,8 +36,8 @@ namespace Keyence.LJNavigator.View
 
             foreach (PropertyDescriptor pd in properties)
             {
-                // When true the property is dropped; the name is inverted, so true means hidden.
-                var visibleFlag = false;
+                // When true the property is dropped.
+                var hiddenFlag = false;
                 // When true the property is shown but read-only.
                 var blockedFlag = false;
 
@@ -54,7 +54,7 @@ namespace Keyence.LJNavigator.View
                         if (string.IsNullOrEmpty(ni.Name))
                         {
                             //見つからなかった場合はリストに表示しない
-                            visibleFlag = true;
+                            hiddenFlag = true;
                         }
                         else
                         {
@@ -75,36 +75,36 @@ namespace Keyence.LJNavigator.View
                             // The cached value is true when the referenced value is non-null, so
                             // the property is hidden only when that value is null or the reference
                             // was not found.
-                            visibleFlag = !nullInvisibleDic[ni.Name];
+                            hiddenFlag = !nullInvisibleDic[ni.Name];
                         }
                     }
                     else if (attribute is EnabledConditionAttribute)
                     {
                         // With an empty name this also hides the property instead of locking it.
-                        var ni = attribute as EnabledConditionAttribute;
-                        if (string.IsNullOrEmpty(ni.Name))
+                        var ec = attribute as EnabledConditionAttribute;
+                        if (string.IsNullOrEmpty(ec.Name))
                         {
                             //名前が指定されていない場合はリストに表示しない
-                            visibleFlag = true;
+                            hiddenFlag = true;
                         }
                         else
                         {
-                            if (!enabledConditionDic.ContainsKey(ni.Name))
+                            if (!enabledConditionDic.ContainsKey(ec.Name))
                             {
                                 // Lookup ignores case.
-                                var relationalPd = properties.Find(ni.Name, true);
+                                var relationalPd = properties.Find(ec.Name, true);
                                 if (relationalPd != null)
                                 {
                                     //指定したプロパティ値がfalseなら選択できない
-                                    enabledConditionDic[ni.Name] = (bool)relationalPd.GetValue(value);
+                                    enabledConditionDic[ec.Name] = (bool)relationalPd.GetValue(value);
                                 }
                                 else
                                 {
                                     //見つからなかった場合は選択できない
-                                    enabledConditionDic[ni.Name] = false;
+                                    enabledConditionDic[ec.Name] = false;
                                 }
                             }
-                            blockedFlag = !enabledConditionDic[ni.Name];
+                            blockedFlag = !enabledConditionDic[ec.Name];
                         }
                     }
                 }
@@ -112,7 +112,7 @@ namespace Keyence.LJNavigator.View
 
                 // Any existing ReadOnly attribute is removed before the computed one is added, so
                 // the converter's decision always overrides the declared one.
-                if (!visibleFlag)
+                if (!hiddenFlag)
                 {
                     //ReadOnly属性を上書きして、プロパティの選択可能状態を変更する。
                     var attributeList = new List<Attribute>();
