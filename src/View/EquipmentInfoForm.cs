@@ -557,7 +557,7 @@ namespace Keyence.LJNavigator.View
 			}
 		}
 
-		private void TryErrorCancel(ReturnCode result, string actionName)
+		private void ShowErrorUnlessCancelled(ReturnCode result, string actionName)
 		{
 			// Cancel is silent. Command result errors go through the system-error dialog, and all
 			// other codes go through a plain error box.
@@ -865,10 +865,10 @@ namespace Keyence.LJNavigator.View
 				{
 					if (_deviceInfo.Columns.Count == (MaxColumnNumber - 1))
 					{
-                        var cached = new ColumnHeader();
-                        cached.Text = LocalizeResource.DefineMsgColumnsTitleVersion;
+                        var versionColumn = new ColumnHeader();
+                        versionColumn.Text = LocalizeResource.DefineMsgColumnsTitleVersion;
 
-                        _deviceInfo.Columns.Insert(DeviceVersionColumnIndex, cached);
+                        _deviceInfo.Columns.Insert(DeviceVersionColumnIndex, versionColumn);
 						_deviceInfo.AutoResizeColumns(ColumnHeaderAutoResizeStyle.None);
 					}
 					else if (_deviceInfo.Columns.Count == MaxColumnNumber)
@@ -898,16 +898,16 @@ namespace Keyence.LJNavigator.View
 				return;
 			}
 
-			var deviceEnv = ProgressForm.ShowProgress(this, () => EquipmentManager.GetSystemConfig());
-			if (deviceEnv.Item1 != ReturnCode.Success)
+			var configResult = ProgressForm.ShowProgress(this, () => EquipmentManager.GetSystemConfig());
+			if (configResult.Item1 != ReturnCode.Success)
 			{
-				TryErrorCancel(deviceEnv.Item1, LocalizeResource.DefineSendSettngs);
+				ShowErrorUnlessCancelled(configResult.Item1, LocalizeResource.DefineSendSettngs);
 				return;
 			}
 
 			// The device is queried before monitoring stops, so a wrong controller is caught
 			// before anything is sent.
-			if (ConfirmationToContinue(deviceEnv, TargetEnviroment.Info.System.UniqueAddress))
+			if (IsCancelledForOtherDevice(configResult, TargetEnviroment.Info.System.UniqueAddress))
 			{
 				return;
 			}
@@ -922,7 +922,7 @@ namespace Keyence.LJNavigator.View
 
 			if (result.Item1 != ReturnCode.Success)
 			{
-				TryErrorCancel(result.Item1, LocalizeResource.DefineSendSettngs);
+				ShowErrorUnlessCancelled(result.Item1, LocalizeResource.DefineSendSettngs);
 				return;
 			}
 
@@ -930,17 +930,17 @@ namespace Keyence.LJNavigator.View
 			// written.
 			if (result.Item3.ControllerStatus == ControllerStatus.ErrorStatus)
 			{
-				TryErrorCancel(ReturnCode.Command_Result_Error, LocalizeResource.DefineSendSettngs);
+				ShowErrorUnlessCancelled(ReturnCode.Command_Result_Error, LocalizeResource.DefineSendSettngs);
 				return;
 			}
 
 			// Transfer device environment
-			var result2 = ProgressForm.ShowProgress(
+			var returnCode = ProgressForm.ShowProgress(
 				this,
 				() => EquipmentManager.SaveEnvironmentSettings(TargetEnviroment.Info.Enviroment));
-			if (result2 != ReturnCode.Success)
+			if (returnCode != ReturnCode.Success)
 			{
-				TryErrorCancel(result2, LocalizeResource.DefineSendSettngs);
+				ShowErrorUnlessCancelled(returnCode, LocalizeResource.DefineSendSettngs);
 				return;
 			}
 
@@ -964,11 +964,11 @@ namespace Keyence.LJNavigator.View
 					MessageBoxButtons.YesNo,
 					MessageBoxIcon.Question) == DialogResult.Yes)
 				{
-					result2 = ExecuteReboot();
+					returnCode = ExecuteReboot();
 
-					if (result2 != ReturnCode.Success)
+					if (returnCode != ReturnCode.Success)
 					{
-						TryErrorCancel(result2, LocalizeResource.DefineSendSettngs);
+						ShowErrorUnlessCancelled(returnCode, LocalizeResource.DefineSendSettngs);
 					}
 					else
 					{
@@ -1025,7 +1025,7 @@ namespace Keyence.LJNavigator.View
 			RefresDeviceList();
 		}
 
-		private bool ConfirmationToContinue(Tuple<ReturnCode, SystemConfig> result, MACAddress uniqueAddress)
+		private bool IsCancelledForOtherDevice(Tuple<ReturnCode, SystemConfig> result, MACAddress uniqueAddress)
 		{
 			// A different unique address means another controller answers on this connection.
 			// Returning true aborts the caller. On Yes, the active entries take over the new MAC.
@@ -1053,14 +1053,14 @@ namespace Keyence.LJNavigator.View
 				return;
 			}
 
-			var deviceEnv = ProgressForm.ShowProgress(this, () => EquipmentManager.GetSystemConfig());
-			if (deviceEnv.Item1 != ReturnCode.Success)
+			var configResult = ProgressForm.ShowProgress(this, () => EquipmentManager.GetSystemConfig());
+			if (configResult.Item1 != ReturnCode.Success)
 			{
-				TryErrorCancel(deviceEnv.Item1, LocalizeResource.DefineInitSettings);
+				ShowErrorUnlessCancelled(configResult.Item1, LocalizeResource.DefineInitSettings);
 				return;
 			}
 
-			if (ConfirmationToContinue(deviceEnv, env.Info.System.UniqueAddress))
+			if (IsCancelledForOtherDevice(configResult, env.Info.System.UniqueAddress))
 			{
 				return;
 			}
@@ -1074,13 +1074,13 @@ namespace Keyence.LJNavigator.View
 
 			if (result.Item1 != ReturnCode.Success)
 			{
-				TryErrorCancel(result.Item1, LocalizeResource.DefineInitSettings);
+				ShowErrorUnlessCancelled(result.Item1, LocalizeResource.DefineInitSettings);
 				return;
 			}
 
 			if (result.Item3.ControllerStatus == ControllerStatus.ErrorStatus)
 			{
-				TryErrorCancel(ReturnCode.Command_Result_Error, LocalizeResource.DefineInitSettings);
+				ShowErrorUnlessCancelled(ReturnCode.Command_Result_Error, LocalizeResource.DefineInitSettings);
 				return;
 			}
 
@@ -1108,12 +1108,12 @@ namespace Keyence.LJNavigator.View
 				return;
 			}
 
-			var result2 = ProgressForm.ShowProgress(
+			var returnCode = ProgressForm.ShowProgress(
 				this,
 				() => EquipmentManager.ResetConfiguration());
-			if (result2 != ReturnCode.Success)
+			if (returnCode != ReturnCode.Success)
 			{
-				TryErrorCancel(result2, LocalizeResource.DefineInitSettings);
+				ShowErrorUnlessCancelled(returnCode, LocalizeResource.DefineInitSettings);
 				return;
 			}
 
@@ -1133,11 +1133,11 @@ namespace Keyence.LJNavigator.View
 					_property.SelectedObject = TargetEnviroment;
 				}
 
-				result2 = ExecuteReboot();
+				returnCode = ExecuteReboot();
 
-				if (result2 != ReturnCode.Success)
+				if (returnCode != ReturnCode.Success)
 				{
-					TryErrorCancel(result2, LocalizeResource.DefineInitSettings);
+					ShowErrorUnlessCancelled(returnCode, LocalizeResource.DefineInitSettings);
 				}
 				else
 				{
@@ -1185,14 +1185,14 @@ namespace Keyence.LJNavigator.View
 				return;
 			}
 
-			var deviceEnv = ProgressForm.ShowProgress(this, () => EquipmentManager.GetSystemConfig());
-			if (deviceEnv.Item1 != ReturnCode.Success)
+			var configResult = ProgressForm.ShowProgress(this, () => EquipmentManager.GetSystemConfig());
+			if (configResult.Item1 != ReturnCode.Success)
 			{
-				TryErrorCancel(deviceEnv.Item1, LocalizeResource.DefineBackup);
+				ShowErrorUnlessCancelled(configResult.Item1, LocalizeResource.DefineBackup);
 				return;
 			}
 
-			if (ConfirmationToContinue(deviceEnv, TargetEnviroment.Info.System.UniqueAddress))
+			if (IsCancelledForOtherDevice(configResult, TargetEnviroment.Info.System.UniqueAddress))
 			{
 				return;
 			}
@@ -1209,13 +1209,13 @@ namespace Keyence.LJNavigator.View
 			// Confirm results.
 			if (envResult.Item1 != ReturnCode.Success)
 			{
-				TryErrorCancel(envResult.Item1, LocalizeResource.DefineBackup);
+				ShowErrorUnlessCancelled(envResult.Item1, LocalizeResource.DefineBackup);
 				return;
 			}
 
 			if (envResult.Item3.ControllerStatus == ControllerStatus.ErrorStatus)
 			{
-				TryErrorCancel(ReturnCode.Command_Result_Error, LocalizeResource.DefineBackup);
+				ShowErrorUnlessCancelled(ReturnCode.Command_Result_Error, LocalizeResource.DefineBackup);
 				return;
 			}
 
@@ -1241,13 +1241,13 @@ namespace Keyence.LJNavigator.View
 			// Confirm results.
 			if (ctlResult.Item1 != ReturnCode.Success)
 			{
-				TryErrorCancel(ctlResult.Item1, LocalizeResource.DefineBackup);
+				ShowErrorUnlessCancelled(ctlResult.Item1, LocalizeResource.DefineBackup);
 				return;
 			}
 
 			if (ctlResult.Item2.ControllerStatus == ControllerStatus.ErrorStatus)
 			{
-				TryErrorCancel(ReturnCode.Command_Result_Error, LocalizeResource.DefineBackup);
+				ShowErrorUnlessCancelled(ReturnCode.Command_Result_Error, LocalizeResource.DefineBackup);
 				return;
 			}
 
@@ -1301,21 +1301,21 @@ namespace Keyence.LJNavigator.View
 				return;
 			}
 
-			var deviceEnv = ProgressForm.ShowProgress(this, () => EquipmentManager.GetSystemConfig());
-			if (deviceEnv.Item1 != ReturnCode.Success)
+			var configResult = ProgressForm.ShowProgress(this, () => EquipmentManager.GetSystemConfig());
+			if (configResult.Item1 != ReturnCode.Success)
 			{
-				TryErrorCancel(deviceEnv.Item1, LocalizeResource.DefineRestore);
+				ShowErrorUnlessCancelled(configResult.Item1, LocalizeResource.DefineRestore);
 				return;
 			}
 
-			if (ConfirmationToContinue(deviceEnv, TargetEnviroment.Info.System.UniqueAddress))
+			if (IsCancelledForOtherDevice(configResult, TargetEnviroment.Info.System.UniqueAddress))
 			{
 				return;
 			}
 
 			// The configuration read from the device is passed to LoadFile so the file can be
 			// checked against this controller.
-			var config = deviceEnv.Item2;
+			var config = configResult.Item2;
 
 			if (!ControllerInfoManager.Instance.MainMonitor.StopMonitoringWithConfirmAndProgress(this))
 			{
@@ -1329,13 +1329,13 @@ namespace Keyence.LJNavigator.View
 			// Confirm results.
 			if (envResult.Item1 != ReturnCode.Success)
 			{
-				TryErrorCancel(envResult.Item1, LocalizeResource.DefineRestore);
+				ShowErrorUnlessCancelled(envResult.Item1, LocalizeResource.DefineRestore);
 				return;
 			}
 
 			if (envResult.Item3.ControllerStatus == ControllerStatus.ErrorStatus)
 			{
-				TryErrorCancel(ReturnCode.Command_Result_Error, LocalizeResource.DefineRestore);
+				ShowErrorUnlessCancelled(ReturnCode.Command_Result_Error, LocalizeResource.DefineRestore);
 				return;
 			}
 
@@ -1390,7 +1390,7 @@ namespace Keyence.LJNavigator.View
 
 			if (ctlResult != ReturnCode.Success)
 			{
-				TryErrorCancel(ctlResult, LocalizeResource.DefineRestore);
+				ShowErrorUnlessCancelled(ctlResult, LocalizeResource.DefineRestore);
 				return;
 			}
 
@@ -1411,7 +1411,7 @@ namespace Keyence.LJNavigator.View
 
 				if (ctlResult != ReturnCode.Success)
 				{
-					TryErrorCancel(ctlResult, LocalizeResource.DefineRestore);
+					ShowErrorUnlessCancelled(ctlResult, LocalizeResource.DefineRestore);
 				}
 				else
 				{
