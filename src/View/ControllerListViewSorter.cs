@@ -96,7 +96,7 @@ namespace Keyence.LJNavigator.View
 						case SortOrder.Descending:
 							_order = SortOrder.Ascending;
 							break;
-					};
+					}
 				}
 				else
 				{//違う列の時は、昇順にする

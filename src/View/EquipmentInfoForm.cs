@@ -43,7 +43,7 @@ namespace Keyence.LJNavigator.View
 		private const string VersionConvertFormat = "00000";
 		private const string VersionConvertSeparator = ".";
 
-        private const string UnknownDeviceName = "???";
+		private const string UnknownDeviceName = "???";
 
 		private IContainer components;
 		private Button _btnRefreshTree;
@@ -633,10 +633,10 @@ namespace Keyence.LJNavigator.View
 		private void RefreshButtons()
 		{
 			EquipmentEnviroment env =
-                  ((_equipmentTree.SelectedNode == null)
-                  ? null : _equipmentTree.SelectedNode.Tag as EquipmentEnviroment);
+				((_equipmentTree.SelectedNode == null)
+				? null : _equipmentTree.SelectedNode.Tag as EquipmentEnviroment);
 
-            bool editable = env is EquipmentEnviromentEditable;
+			bool editable = env is EquipmentEnviromentEditable;
 			var param = ControllerInfoManager.Instance.GetActiveDeviceParameter();
 			bool isActive = (env != null) && (((param.DeviceType == DeviceType.USB) && (env.Info.DeviceType == param.DeviceType))
 				|| ((param.DeviceType != DeviceType.USB) && (env.Info.DeviceType == param.DeviceType) && env.Info.IP.Equals(param.IPAddress)));
@@ -773,7 +773,7 @@ namespace Keyence.LJNavigator.View
 			{
 				ProgressForm.ShowProgress(
 					this,
-    	            	() => ControllerInfoManager.Instance.SetActiveDevice());
+					() => ControllerInfoManager.Instance.SetActiveDevice());
 			}
 			else
 			{
@@ -865,10 +865,10 @@ namespace Keyence.LJNavigator.View
 				{
 					if (_deviceInfo.Columns.Count == (MaxColumnNumber - 1))
 					{
-                        var versionColumn = new ColumnHeader();
-                        versionColumn.Text = LocalizeResource.DefineMsgColumnsTitleVersion;
+						var versionColumn = new ColumnHeader();
+						versionColumn.Text = LocalizeResource.DefineMsgColumnsTitleVersion;
 
-                        _deviceInfo.Columns.Insert(DeviceVersionColumnIndex, versionColumn);
+						_deviceInfo.Columns.Insert(DeviceVersionColumnIndex, versionColumn);
 						_deviceInfo.AutoResizeColumns(ColumnHeaderAutoResizeStyle.None);
 					}
 					else if (_deviceInfo.Columns.Count == MaxColumnNumber)
@@ -876,16 +876,16 @@ namespace Keyence.LJNavigator.View
 						_deviceInfo.Columns.RemoveAt(DeviceVersionColumnIndex);
 					}
 				}
-            }
+			}
 			finally
 			{
 				_equipmentTree.ResumeRedraw();
 			}
 
 			ProgressForm.ShowProgress(
-				                              this,
-				                              LocalizeResource.InfoMsgRefreshControllerList,
-				                              () => ControllerInfoManager.Instance.RefreshDeviceList());
+				this,
+				LocalizeResource.InfoMsgRefreshControllerList,
+				() => ControllerInfoManager.Instance.RefreshDeviceList());
 			ShowDuplicatedIPList();
 		}
 
@@ -1000,15 +1000,15 @@ namespace Keyence.LJNavigator.View
 				{
 					// ushort.Parse throws on text that is not an integer or is above 65535.
 					ControllerInfoManager.Instance.SetActiveDevice(
-						                     IPAddress.Parse(TargetEnviroment.IP),
-						                     ushort.Parse(
-							                     TargetEnviroment.TCPCommandPort,
-							                     NumberStyles.Integer,
-							                     CultureInfo.InvariantCulture),
-						                     ushort.Parse(
-							                     TargetEnviroment.TCPFastPort,
-							                     NumberStyles.Integer,
-							                     CultureInfo.InvariantCulture));
+						IPAddress.Parse(TargetEnviroment.IP),
+						ushort.Parse(
+							TargetEnviroment.TCPCommandPort,
+							NumberStyles.Integer,
+							CultureInfo.InvariantCulture),
+						ushort.Parse(
+							TargetEnviroment.TCPFastPort,
+							NumberStyles.Integer,
+							CultureInfo.InvariantCulture));
 					MessageForm.Show(this,
 						LocalizeResource.InfoMsgNeedRefreshList,
 						Application.ProductName,
