@@ -17,7 +17,7 @@ namespace Keyence.LJNavigator.View
 		/// <summary>
 		/// column must be a valid subitem index for every row, or Compare throws.
 		/// </summary>
-		public ControllerListViewSorter(int column, System.Windows.Forms.SortOrder order)
+		public ControllerListViewSorter(int column, SortOrder order)
 		{
 			_column = column;
 			_order = order;

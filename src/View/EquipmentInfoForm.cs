@@ -1422,7 +1422,7 @@ namespace Keyence.LJNavigator.View
 			RefresDeviceList();
 		}
 
-		private void _btnClose_Click(object sender, System.EventArgs e)
+		private void _btnClose_Click(object sender, EventArgs e)
 		{
 			Close();
 		}
